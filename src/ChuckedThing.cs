@@ -19,6 +19,7 @@ public class ChuckedThing : MonoBehaviour
     {
         itemContainer.SetItem(item);
         this.item = item;
+        item.held = held;
 
         // If the item brings its own colliders, the sphere becomes a 0.75 trigger and those
         // colliders take collisions; otherwise the sphere itself is solid.

@@ -151,12 +151,12 @@ public class Interacter : MonoBehaviour {
     private void DoMouseActions() {
         var ray = screen.GetHoverRaycast(100.0f);
 
+        // Off any Interactable, the hover text clears.
+        Interactable interactable = null;
         if (ray.collider != null) {
-            var interactable = ray.collider.GetComponent<Interactable>();
-            if (interactable != null) {
-                HoverInteractable(interactable);
-            }
+            interactable = ray.collider.GetComponent<Interactable>();
         }
+        HoverInteractable(interactable);
 
         // Clicking with an empty hand always plays the hand animation, even when the same click
         // also performs an interaction below.
