@@ -15,7 +15,6 @@ public static class GameScenes {
     static GameObject droppedItemPrefab;
     static GameObject chuckedPrefab;
     static GameObject fistPrefab;
-    static GameObject pointPrefab;
     static Dictionary<string, GameObject> itemPrefabs;
 
     /// <summary>
@@ -33,9 +32,6 @@ public static class GameScenes {
         itemPrefabs = new[] { "hand", "head", "cudgel", "apple", "catty_wampus", "dandelion", "rotworm" }
             .ToDictionary(id => id, id => EngineHost.Prefab(id));
         fistPrefab = EngineHost.Prefab("fist");
-        pointPrefab = EngineHost.Prefab("Bogrump Point");
-        Child("Point", pointPrefab.transform).AddComponent<BogrumpPoint>();
-        pointPrefab.AddComponent<SphereCollider>().isTrigger = true;
         droppedItemPrefab = MakeDroppedItemPrefab();
         chuckedPrefab = MakeChuckedPrefab();
         EngineHost.RegisterResource("Dropped Item", droppedItemPrefab);

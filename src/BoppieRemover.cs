@@ -11,7 +11,7 @@ public class BoppieRemover : MonoBehaviour
     {
         if(other.attachedRigidbody != null)
         {
-            if(other.GetComponent<Interacter>() == null)
+            if(other.attachedRigidbody.GetComponent<Interacter>() == null)
             {
                 if(requireTag != string.Empty)
                 {
