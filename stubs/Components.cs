@@ -56,7 +56,6 @@ namespace UnityEngine {
     }
 
     public class AudioClip : Object {
-        public AudioClip() { }
         public AudioClip(string name) { this.name = name; }
     }
 
@@ -112,14 +111,7 @@ namespace UnityEngine {
 
     [AttributeUsage(AttributeTargets.Field)]
     public class TextAreaAttribute : Attribute {
-        public readonly int minLines;
-        public readonly int maxLines;
-
-        public TextAreaAttribute() : this(3, 3) { }
-        public TextAreaAttribute(int minLines, int maxLines) {
-            this.minLines = minLines;
-            this.maxLines = maxLines;
-        }
+        public TextAreaAttribute(int minLines, int maxLines) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

@@ -216,7 +216,7 @@ namespace UnityEngine {
         }
     }
 
-    public class Transform : Component, IEnumerable {
+    public class Transform : Component {
         internal List<Transform> children = new List<Transform>();
         Transform parentTransform;
 
@@ -227,7 +227,6 @@ namespace UnityEngine {
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         public Vector3 lossyScale {
             get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); }

@@ -10,7 +10,6 @@ namespace UnityEngine.Events {
         List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
 
         public void Invoke() {
             foreach (var call in calls.ToArray()) call();
@@ -25,9 +24,8 @@ namespace UnityEngine.UI {
 
     public class InputField : Behaviour {
         public string text = "";
-        internal bool focused;
 
-        public void ActivateInputField() { focused = true; }
-        public void Select() { focused = true; }
+        public void ActivateInputField() { }
+        public void Select() { }
     }
 }
