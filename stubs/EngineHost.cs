@@ -62,7 +62,7 @@ namespace UnityEngine {
             Send("FixedUpdate");
             Physics.Step();
             Send("Update");
-            foreach (var behaviour in World.Live().SelectMany(go => go.components).OfType<MonoBehaviour>().ToList()) {
+            foreach (var behaviour in Scripts()) {
                 behaviour.TickCoroutines();
             }
             Camera.current = Camera.main;
@@ -72,8 +72,12 @@ namespace UnityEngine {
             Input.pressed.Clear();
         }
 
+        static List<MonoBehaviour> Scripts() {
+            return World.Live().SelectMany(go => go.components).OfType<MonoBehaviour>().ToList();
+        }
+
         static List<MonoBehaviour> Behaviours() {
-            return World.Live().SelectMany(go => go.components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
+            return Scripts().Where(b => b.enabled).ToList();
         }
 
         static void Send(string message) {
