@@ -62,7 +62,7 @@ namespace UnityEngine {
             Send("FixedUpdate");
             Physics.Step();
             Send("Update");
-            foreach (var behaviour in Scripts()) {
+            foreach (var behaviour in Object.FindObjectsOfType<MonoBehaviour>()) {
                 behaviour.TickCoroutines();
             }
             Camera.current = Camera.main;
@@ -72,12 +72,8 @@ namespace UnityEngine {
             Input.pressed.Clear();
         }
 
-        static List<MonoBehaviour> Scripts() {
-            return World.Live().SelectMany(go => go.components).OfType<MonoBehaviour>().ToList();
-        }
-
         static List<MonoBehaviour> Behaviours() {
-            return Scripts().Where(b => b.enabled).ToList();
+            return Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.enabled).ToList();
         }
 
         static void Send(string message) {
