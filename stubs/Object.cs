@@ -311,9 +311,9 @@ namespace UnityEngine {
                 && !typeof(Delegate).IsAssignableFrom(field.FieldType);
         }
 
-        static bool IsPlainSerializable(Type type) {
+        internal static bool IsPlainSerializable(Type type) {
             return type.IsClass && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false)
-                && !type.IsGenericType && type != typeof(string);
+                && !type.IsGenericType && type != typeof(string) && !typeof(Delegate).IsAssignableFrom(type);
         }
 
         internal static IEnumerable<FieldInfo> Fields(Type type, Type stop) {
@@ -416,7 +416,7 @@ namespace UnityEngine {
                 }
                 return copy;
             }
-            if (value != null && value.GetType().IsClass && value.GetType().IsDefined(typeof(SerializableAttribute), false) && !(value is string) && !(value is Delegate)) {
+            if (value != null && Serializer.IsPlainSerializable(value.GetType())) {
                 var copy = RuntimeHelpers.GetUninitializedObject(value.GetType());
                 foreach (var field in Serializer.Fields(value.GetType(), typeof(object))) {
                     field.SetValue(copy, CopyValue(field.GetValue(value), map));
