@@ -244,6 +244,7 @@ public static class GameScenes {
         var aggro = Make<SphereCollider>("Aggro Radius", gnasher.transform);
         aggro.isTrigger = true;
         aggro.radius = 3;
+        aggro.gameObject.layer = 2;
         var radius = aggro.gameObject.AddComponent<AggroRadius>();
         radius.enemy = enemy;
         radius.isAggro = true;

@@ -45,15 +45,15 @@ public class Enemy : Interactable {
 	bool attackedTarget;
 
 	/// <summary>
-	/// Records the spawn point as the wander centre. The first destination is chosen here, but
-	/// walking only starts through SetNextPosition or WaitThenMove.
+	/// Records the spawn point as the wander centre and walks to the first destination chosen
+	/// here; from there it wanders through WaitThenMove.
 	/// </summary>
 	public void Start() {
 		SetHealth(health);
 		willAttack = true;
 		attackCooldown = 0.0f;
 		startPoint = transform.position;
-		SetState(State.Waiting);
+		SetState(State.Walking);
 		DecideNextPoint();
 	}
 

@@ -45,7 +45,11 @@ public class CreatureTests : GameTest {
     public void EnemyPursuesAttacksWandersAndDiesToSwings() {
         var g = Find<Enemy>("Gnasher");
         var start = g.transform.position;
-        player.transform.position = start - new Vector3(0, 0, 2);
+        Aim(start);
+        Run(3);
+        Assert.Equal("Gnasher", hand.GetHoverText());
+        Assert.True(g.transform.position != start && (g.transform.position - start).magnitude <= 1.01f);
+        player.transform.position = g.transform.position - new Vector3(0, 0, 2);
         Run(0.5f);
         Assert.Equal("Gnasher approacheth!", player.notificationText.text);
         Assert.Equal(1, player.heartAnimators[5].GetInteger("Health"));
@@ -137,6 +141,10 @@ public class CreatureTests : GameTest {
         Run(1.5f);
         Assert.True(go.transform.position == new Vector3(-11, 1, -1.5f));
         Assert.True(Played(audio, "squeal"));
+        player.transform.rotation = Quaternion.LookRotation(Vector3.left);
+        Click(go.transform.position);
+        Run(0.5f);
+        Assert.True(go.transform.position == new Vector3(-11, 1, -1.5f));
     }
 
     [Fact]
