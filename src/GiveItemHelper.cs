@@ -5,8 +5,8 @@ public class GiveItemHelper : MonoBehaviour {
     public string itemTemplate;
 
     public void GiveItem() {
-        // An empty template gives the stored item itself, not a copy.
-        var giftItem = itemTemplate == "" ? item : ItemDatabase.MakeItem(itemTemplate);
+        // An empty template gives a copy of the stored item.
+        var giftItem = itemTemplate == "" ? item.Clone() : ItemDatabase.MakeItem(itemTemplate);
         Hand.instance.GiveItem(giftItem);
     }
 }

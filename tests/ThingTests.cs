@@ -88,7 +88,9 @@ public class ThingTests : GameTest {
         helper.itemTemplate = "";
         helper.item = Make("dandelion");
         helper.GiveItem();
+        helper.GiveItem();
         Assert.Equal(new[] { "rotworm", "dandelion" }, Ids());
+        Assert.Equal(2 * helper.item.durability, player.GetItems()[1].durability);
     }
 
     [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3), InlineData(4)]
