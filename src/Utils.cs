@@ -5,16 +5,20 @@ using UnityEngine.UI;
 public static class Utils {
 
     /// <summary>
-    /// Types s into the text at charsPerSecond, one prefix per frame, until all of it shows.
+    /// Types s into the text at charsPerSecond, one prefix per frame, until all of it shows; it
+    /// stops once another writer has replaced what it last wrote.
     /// </summary>
     public static IEnumerator TweenText(Text text, string s, float charsPerSecond) {
         float shown = 0f;
-        while ((int)shown < s.Length) {
-            text.text = s.Substring(0, (int)shown);
+        string written = text.text;
+        while (text.text == written && (int)shown < s.Length) {
+            text.text = written = s.Substring(0, (int)shown);
             yield return null;
             shown += charsPerSecond * Time.deltaTime;
         }
-        text.text = s;
+        if (text.text == written) {
+            text.text = s;
+        }
     }
 
     /// <summary>

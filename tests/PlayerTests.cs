@@ -214,7 +214,13 @@ public class PlayerTests : GameTest {
         player.ShowFailMessage("newer");
         Run(2.5f);
         Assert.True(animator.GetBool("Visible"));
-        Run(1.5f);
+        player.ShowFailMessage(new string('x', 100));
+        Run(0.1f);
+        player.ShowFailMessage("ow");
+        Run(2.5f);
+        Assert.Equal("ow", player.notificationText.text);
+        Assert.True(animator.GetBool("Visible"));
+        Run(1);
         Assert.False(animator.GetBool("Visible"));
     }
 
