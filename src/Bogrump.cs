@@ -98,7 +98,7 @@ public class Bogrump: Interactable
   
     public override void Perform(InteractionContext context)
     {
-        if(context.heldItem != null && context.heldItem.HasTag("catty_wampus"))
+        if(!isMoving && context.heldItem != null && context.heldItem.HasTag("catty_wampus"))
         {
             var fleePoint = GetFleePoint(context.interacter);
             // Null when no point qualifies; then neither move nor sound happens.

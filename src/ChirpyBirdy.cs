@@ -25,7 +25,7 @@ public class ChirpyBirdy : MonoBehaviour
             {
                 // Climbs three times faster than it sinks: speed 2 rises at 6.
                 var verticalMod = directionToPoint.y > 0 ? speed * 3f : speed;
-                bird.transform.position += directionToPoint.normalized * verticalMod * Time.deltaTime;
+                bird.transform.position = Vector3.MoveTowards(bird.transform.position, newBirdPos, verticalMod * Time.deltaTime);
                 bird.SetBool("Flapping", true);
             }
             else

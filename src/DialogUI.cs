@@ -51,9 +51,11 @@ public class DialogUI : MonoBehaviour {
 			var choice = currentTalker.GetChoice(inputField.text);
 			if (choice != null) {
 				SetVisible(true);
-				// This tween is not stored in currentCoro, so it cannot be stopped; it ends only
-				// when a newer message replaces currentMessage.
-				StartCoroutine(DialogTween(choice.response));
+				if (currentCoro != null) {
+					StopCoroutine(currentCoro);
+				}
+				currentCoro = DialogTween(choice.response);
+				StartCoroutine(currentCoro);
 				choice.callback.Invoke();
 			}
 		}

@@ -9,9 +9,9 @@ public class FinaleMonk : Interactable {
     public override void Perform(InteractionContext context) {
         Interacter interacter = context.interacter;
 
-        bool wearingHand = interacter.GetGlove().id == "hand";
-        bool wearingHead = interacter.GetHat().id == "head";
-        bool holdingCudgel = interacter.GetWeapon().id == "cudgel";
+        bool wearingHand = interacter.GetGlove() != null && interacter.GetGlove().id == "hand";
+        bool wearingHead = interacter.GetHat() != null && interacter.GetHat().id == "head";
+        bool holdingCudgel = interacter.GetWeapon() != null && interacter.GetWeapon().id == "cudgel";
         bool noItems = interacter.GetItems().Length == 0;
 
         // Teleports only when glove, hat and weapon ids all match and no items are carried; any

@@ -52,6 +52,8 @@ public class PlayingRump : MonoBehaviour {
 		// Every target is pushed the same way, from this body toward targetLocation, not away from
 		// the hit.
 		Vector3 bonkVector = (targetLocation.position - transform.position).normalized;
+		// A body destroyed inside the trigger never exits it, so it is dropped here.
+		targets.RemoveAll(target => target == null);
 		foreach (Rigidbody target in targets) {
 			target.AddForce(bonkVector * moveOtherForce, ForceMode.Impulse);
 		}
