@@ -73,8 +73,7 @@ public class AdvancedBillboard : MonoBehaviour
             case UpContext.ContextZ:
                 return contextTransform.forward;
             case UpContext.TargetLocation:
-                var direction = transform.position - contextTransform.position;
-                return direction.normalized;
+                return (transform.position - contextTransform.position).normalized;
             default:
                 return new Vector3();
         }

@@ -32,11 +32,10 @@ public class BatBell : MonoBehaviour
             rotations[i] = bats[i].transform.rotation;
         }
 
-        var newBats = bats.Clone() as GameObject[];
         Utils.Shuffle(bats);
 
         // Slot i's saved pose goes to whichever bat now sits at index i of bats.
-        for(int i = 0; i < newBats.Length; i++)
+        for(int i = 0; i < bats.Length; i++)
         {
             bats[i].transform.position = positions[i];
             bats[i].transform.rotation = rotations[i];

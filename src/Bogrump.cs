@@ -25,7 +25,7 @@ public class Bogrump: Interactable
 
     public void Start()
     {
-        var pointObject = Instantiate(pointPrefab, transform.position, Quaternion.identity) as GameObject;
+        var pointObject = Instantiate(pointPrefab, transform.position, Quaternion.identity);
         currentPoint = pointObject.GetComponent<BogrumpPoint>();
         // One unit ahead, so the creature keeps its starting facing until the player is near.
         turnTarget = transform.position + transform.forward;

@@ -34,7 +34,7 @@ public class DroppedItem : Interactable {
 			Destroy(itemInstance);
 		}
 		if (this.item != null) {
-			itemInstance = Instantiate(item.prefab, itemPosition.position, Quaternion.identity) as GameObject;
+			itemInstance = Instantiate(item.prefab, itemPosition.position, Quaternion.identity);
 			itemInstance.transform.SetParent(transform);
 			// The object is renamed after its item.
 			name = this.item.name;

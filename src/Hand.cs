@@ -134,7 +134,7 @@ public class Hand : MonoBehaviour {
     }
 
     public void DropItem(Item item, Vector3 position) {
-        GameObject dropped = (GameObject)Instantiate(droppedItemPrefab, position, Quaternion.identity);
+        GameObject dropped = Instantiate(droppedItemPrefab, position, Quaternion.identity);
         DroppedItem droppedItem = dropped.GetComponent<DroppedItem>();
         droppedItem.SetItem(item);
 

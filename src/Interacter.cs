@@ -128,7 +128,7 @@ public class Interacter : MonoBehaviour {
     public void ThrowItem(Item item, bool held) {
         var ray = screen.GetScreenRay();
         Vector3 start = transform.position + ray.direction * 1f;
-        var thrown = (Instantiate(chuckedPrefab, start, Quaternion.identity) as GameObject);
+        var thrown = Instantiate(chuckedPrefab, start, Quaternion.identity);
         var clone = item.Clone();
         clone.durability = 1;
         thrown.GetComponent<ChuckedThing>().SetItem(clone, held);
@@ -223,9 +223,9 @@ public class Interacter : MonoBehaviour {
         }
         var itemInstance = Instantiate(item.prefab);
         itemInstance.transform.SetParent(parent);
-        itemInstance.transform.transform.localPosition = Vector3.zero;
-        itemInstance.transform.transform.localRotation = Quaternion.identity;
-        itemInstance.transform.transform.localScale = Vector3.one;
+        itemInstance.transform.localPosition = Vector3.zero;
+        itemInstance.transform.localRotation = Quaternion.identity;
+        itemInstance.transform.localScale = Vector3.one;
     }
 
     public Item GetWeapon() {
