@@ -80,10 +80,10 @@ public class AdvancedBillboard : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns a world point to look at, not a direction. GlobalX uses a very distant point, so
-    /// nearby billboards all look roughly along +X.
+    /// Returns a world point to look at. GlobalX uses a very distant point, so nearby billboards
+    /// all look roughly along +X.
     /// </summary>
-    public Vector3 GetFaceDirection(FaceContext context)
+    public Vector3 GetFacePoint(FaceContext context)
     {
         switch(context)
         {
@@ -113,9 +113,9 @@ public class AdvancedBillboard : MonoBehaviour
             if(extremeDown)
                 upDirection = upDirection* -1f;
         }
-        var targetDirection = GetFaceDirection(faceContext);
+        var targetPoint = GetFacePoint(faceContext);
 
-        targetTransform.LookAt(targetDirection, upDirection);
+        targetTransform.LookAt(targetPoint, upDirection);
        
         // Euler angles are read back after LookAt, and axes that are not enabled get their
         // pre-LookAt values back.

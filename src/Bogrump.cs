@@ -51,12 +51,12 @@ public class Bogrump: Interactable
     
     public void RotateTowards(Vector3 point, float speed)
     {
-        var angle = point - transform.position;
-        angle.y = 0;
+        var toPoint = point - transform.position;
+        toPoint.y = 0;
 
         // Facing always snaps to a world axis. "Turning" stays on until within about 8° of it,
         // since acos 0.99 ≈ 8.1°.
-        var direction = SnapToCardinal(angle);
+        var direction = SnapToCardinal(toPoint);
         if(Vector3.Dot(direction, transform.forward) < 0.99f)
         {
             GetComponent<Animator>().SetBool("Turning", true);
@@ -83,17 +83,17 @@ public class Bogrump: Interactable
     /// Returns the axis with the largest dot product: (2,0,1) gives right. A zero vector makes all
     /// dots equal, and the last axis, back, wins.
     /// </summary>
-    public Vector3 SnapToCardinal(Vector3 angle)
+    public Vector3 SnapToCardinal(Vector3 direction)
     {
-        var points = new Vector3[] 
+        var axes = new Vector3[] 
         {
             Vector3.right,
             -Vector3.right,
             Vector3.forward,
             -Vector3.forward,
         };
-        var sortedPoints = points.OrderBy(axis => Vector3.Dot(angle.normalized, axis)).ToArray();
-        return sortedPoints.Last();
+        var sortedAxes = axes.OrderBy(axis => Vector3.Dot(direction.normalized, axis)).ToArray();
+        return sortedAxes.Last();
     }
   
     public override void Perform(InteractionContext context)
@@ -114,8 +114,8 @@ public class Bogrump: Interactable
     {
         // Points from the player toward this creature, so valid flee points lie away from the
         // player.
-        var dirToPlayer = (transform.position - Interacter.instance.transform.position).normalized;
-        var direction = SnapToCardinal(dirToPlayer);
+        var dirFromPlayer = (transform.position - Interacter.instance.transform.position).normalized;
+        var direction = SnapToCardinal(dirFromPlayer);
 
         Debug.Log("Direction: " + direction);
 

@@ -52,29 +52,29 @@ public class CubeyDude : MonoBehaviour {
 				// Infinity removes them when they have no sprite.
 				float upness = topSprite != null ? Vector3.Dot(transform.up, dir.normalized) + sideBias : Mathf.Infinity;
 				float downness = bottomSprite != null ? Vector3.Dot(transform.up * -1, dir.normalized) + sideBias : Mathf.Infinity;
-				float mul  = Mathf.Min(forwardness, backwardness, rightness, leftness, upness, downness);
+				float lowest = Mathf.Min(forwardness, backwardness, rightness, leftness, upness, downness);
 
 				Sprite setSprite = null;
 
-				if (mul == forwardness) {
+				if (lowest == forwardness) {
 					setSprite = sprites[0];
-				} else if (mul == leftness) {
+				} else if (lowest == leftness) {
 					// Clamped indexes let one or two sprites stand in for side and back views;
 					// left reuses the side sprite mirrored by a negative x scale.
 					setSprite = sprites[Math.Min(1, sprites.Length - 1)];
 					Vector3 scale = spriteTransform.localScale;
 					scale.x = Mathf.Abs(scale.x) * -1;
 					spriteTransform.localScale = scale;
-				} else if (mul == backwardness) {
+				} else if (lowest == backwardness) {
 					setSprite = sprites[Math.Min(2, sprites.Length - 1)];
-				} else if (mul == rightness) {
+				} else if (lowest == rightness) {
 					setSprite = sprites[Math.Min(1, sprites.Length - 1)];
 					Vector3 scale = spriteTransform.localScale;
 					scale.x = Mathf.Abs(scale.x);
 					spriteTransform.localScale = scale;
-				} else if (topSprite && mul == upness) {
+				} else if (topSprite && lowest == upness) {
 					setSprite = topSprite;
-				} else if (bottomSprite && mul == downness) {
+				} else if (bottomSprite && lowest == downness) {
 					setSprite = bottomSprite;
 				}
 
@@ -94,18 +94,18 @@ public class CubeyDude : MonoBehaviour {
 					Vector3 forward = transform.forward;
 					Vector3 up = transform.up;
 
-					if (mul == forwardness) {
+					if (lowest == forwardness) {
 						forward = transform.forward * -1;
-					} else if (mul == backwardness) {
+					} else if (lowest == backwardness) {
 						forward = transform.forward;
-					} else if (mul == leftness) {
+					} else if (lowest == leftness) {
 						forward = transform.right;
-					} else if (mul == rightness) {
+					} else if (lowest == rightness) {
 						forward = transform.right * -1;
-					} else if (mul == upness) {
+					} else if (lowest == upness) {
 						forward = transform.up * -1;
 						up = transform.forward;
-					} else if (mul == downness) {
+					} else if (lowest == downness) {
 						forward = transform.up;
 						up = transform.forward;
 					}

@@ -336,9 +336,9 @@ public class Enemy : Interactable {
 	}
 
 	private void DecideNextPoint() {
-		Vector3 target = UnityEngine.Random.insideUnitSphere;
-		target.y = 0;
-		nextPosition = startPoint + target * wanderRadius;
+		Vector3 offset = UnityEngine.Random.insideUnitSphere;
+		offset.y = 0;
+		nextPosition = startPoint + offset * wanderRadius;
 	}
 
 	IEnumerator WaitThenMove() {

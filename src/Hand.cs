@@ -58,17 +58,17 @@ public class Hand : MonoBehaviour {
     /// Tries a slot with the same id first, then the first empty slot, else drops the item.
     /// </summary>
     public void StoreItem(Item item) {
-        foreach (ItemButton i in itemButtons) {
-            if (i.GetItem() != null && i.GetItem().id == item.id) {
+        foreach (ItemButton button in itemButtons) {
+            if (button.GetItem() != null && button.GetItem().id == item.id) {
                 // Durability 0 counts as 1 when stacking, e.g. adding 0 raises a stack of 3 to 4.
-                i.IncreaseItemDurability(item.durability > 0 ? item.durability : 1);
+                button.IncreaseItemDurability(item.durability > 0 ? item.durability : 1);
                 return;
             }
         }
-        foreach (ItemButton i in itemButtons) {
-            if (i.GetItem() == null) {
+        foreach (ItemButton button in itemButtons) {
+            if (button.GetItem() == null) {
                 if (item.durability == 0) item.durability = 1;
-                i.SetItem(item);
+                button.SetItem(item);
                 return;
             }
         }

@@ -149,12 +149,12 @@ public class Interacter : MonoBehaviour {
     }
 
     private void DoMouseActions() {
-        var ray = screen.GetHoverRaycast(100.0f);
+        var hit = screen.GetHoverRaycast(100.0f);
 
         // Off any Interactable, the hover text clears.
         Interactable interactable = null;
-        if (ray.collider != null) {
-            interactable = ray.collider.GetComponent<Interactable>();
+        if (hit.collider != null) {
+            interactable = hit.collider.GetComponent<Interactable>();
         }
         HoverInteractable(interactable);
 
@@ -171,12 +171,12 @@ public class Interacter : MonoBehaviour {
         if (Input.GetMouseButtonDown(0) && screen.IsMouseOver() && hand.GetItem() != null) {
             ThrowItem(hand.GetItem(), false);
         }
-        else if (Input.GetMouseButtonDown(0) && ray.collider != null && ray.collider.GetComponent<Interactable>() != null) {
-            var target = ray.collider.GetComponent<Interactable>();
+        else if (Input.GetMouseButtonDown(0) && hit.collider != null && hit.collider.GetComponent<Interactable>() != null) {
+            var target = hit.collider.GetComponent<Interactable>();
             var context = new Interactable.InteractionContext();
             context.interacter = this;
             context.heldItem = hand.GetItem();
-            context.position = ray.point;
+            context.position = hit.point;
 
             target.Perform(context);
         }
@@ -303,10 +303,10 @@ public class Interacter : MonoBehaviour {
         this.maxHealth = maxHealth;
     }
 
-    public void Hurt(int health) {
+    public void Hurt(int amount) {
         int oldHealth = this.health;
 
-        SetHealth(this.health - health);
+        SetHealth(this.health - amount);
         headAnimator.SetTrigger("Damage");
 
         GetComponent<AudioSource>().PlayOneShot(hurtSound);
@@ -325,10 +325,10 @@ public class Interacter : MonoBehaviour {
         }
     }
 
-    public void Heal (int health) {
+    public void Heal (int amount) {
         int oldHealth = this.health;
 
-        SetHealth(this.health + health);
+        SetHealth(this.health + amount);
 
         GetComponent<AudioSource>().PlayOneShot(healSound);
 
@@ -372,11 +372,11 @@ public class Interacter : MonoBehaviour {
         }
 
         if (newItem != null && newItem.prefab != null) {
-            var usedItemPrefab = Instantiate(newItem.prefab);
-            usedItemPrefab.transform.SetParent(newItemContainer.transform);
-            usedItemPrefab.transform.localPosition = Vector3.zero;
-            usedItemPrefab.transform.localRotation = Quaternion.identity;
-            usedItemPrefab.transform.localScale = Vector3.one;
+            var newItemInstance = Instantiate(newItem.prefab);
+            newItemInstance.transform.SetParent(newItemContainer.transform);
+            newItemInstance.transform.localPosition = Vector3.zero;
+            newItemInstance.transform.localRotation = Quaternion.identity;
+            newItemInstance.transform.localScale = Vector3.one;
         }
 
         if (usedItem != newItem && newItem != null) {
