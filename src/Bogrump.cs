@@ -135,7 +135,7 @@ public class Bogrump: Interactable
 
         // Skips layer 2 and triggers; the point counts as visible when nothing solid lies in
         // between.
-        if(!Physics.Raycast(ray, out hit, distToCheck, ~(1 << 2), QueryTriggerInteraction.Ignore))
+        if(!Physics.Raycast(ray, out hit, distToCheck, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
         {
             visible = true;
         }

@@ -178,7 +178,7 @@ namespace UnityEngine {
     public static class Physics {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        const int DefaultLayers = ~(1 << 2);
+        public const int DefaultRaycastLayers = ~(1 << 2);
         // Colliders this close count as touching, so a body resting on the ground keeps its contact.
         const float Skin = 0.01f;
         // How deep a body must sink into a static collider before it is stopped.
@@ -188,11 +188,11 @@ namespace UnityEngine {
         static readonly Dictionary<(Collider, Collider), bool> pairs = new Dictionary<(Collider, Collider), bool>();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) {
-            return Raycast(new Ray(origin, direction), out hit, float.PositiveInfinity, DefaultLayers, QueryTriggerInteraction.UseGlobal);
+            return Raycast(new Ray(origin, direction), out hit, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) {
-            return Raycast(ray, out hit, maxDistance, DefaultLayers, QueryTriggerInteraction.UseGlobal);
+            return Raycast(ray, out hit, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction) {
