@@ -171,14 +171,13 @@ public class Interacter : MonoBehaviour {
         if (Input.GetMouseButtonDown(0) && screen.IsMouseOver() && hand.GetItem() != null) {
             ThrowItem(hand.GetItem(), false);
         }
-        else if (Input.GetMouseButtonDown(0) && hit.collider != null && hit.collider.GetComponent<Interactable>() != null) {
-            var target = hit.collider.GetComponent<Interactable>();
+        else if (Input.GetMouseButtonDown(0) && interactable != null) {
             var context = new Interactable.InteractionContext();
             context.interacter = this;
             context.heldItem = hand.GetItem();
             context.position = hit.point;
 
-            target.Perform(context);
+            interactable.Perform(context);
         }
     }
 
